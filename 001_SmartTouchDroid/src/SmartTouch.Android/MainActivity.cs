@@ -64,14 +64,14 @@ namespace SmartTouch.Droid
 		void PagerListener_PageScroll(PageScrollEvent e)
 		{
 		    bool swipeToTop = (mViewPager.CurrentItem + 1) == mViewPager.ChildCount;
-            mViewPager.SwipeToTop = !((swipeToTop || mViewPager.CurrentItem == 1) && e.FromListener && e.Direction == PageScrollEvent.ScrollDirection.Down && mViewPager.CurrentItem == 1);
+            mViewPager.SwipeToTop = !((swipeToTop || mViewPager.CurrentItem == 1) && e.FromListener && e.Direction == ScrollDirection.Down && mViewPager.CurrentItem == 1);
 			if (swipeToTop)
-                mViewPager.SwipeToTop = e.Direction == PageScrollEvent.ScrollDirection.Up;
+                mViewPager.SwipeToTop = e.Direction == ScrollDirection.Up;
 
 			if (e.FromListener)
 				return;
 
-            if (e.Direction != PageScrollEvent.ScrollDirection.Down)
+            if (e.Direction != ScrollDirection.Down)
 		        mViewPager.CurrentItem = swipeToTop ? 1 : mViewPager.CurrentItem + 1;
 		    else
 				mViewPager.CurrentItem = swipeToTop ? 1 : mViewPager.CurrentItem - 1;

@@ -127,8 +127,9 @@ namespace SmartTouch.Droid
 				.SetView(view)
 				.SetPositiveButton(SmartTouch.Core.Localization.PopupSave,
 					// ReSharper disable once ImplicitlyCapturedClosure
-					(sender, args) =>
+					async (sender, args) =>
 						{
+							cachedConfig = Utils.FromTalralorToModelConfiguration(SmartTouch.Core.ConfigurationExt.ToAndroidConfiguration(await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration()));
 							var offset = presetOffset + lum.Offset;
 							var text = string.IsNullOrEmpty(editText.Text) ? SmartTouch.Core.Localization.Preset + "-" + offset : editText.Text;
 							text = SmartTouch.Core.Localization.ConvertToSuitableName(text);

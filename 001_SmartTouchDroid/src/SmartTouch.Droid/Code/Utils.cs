@@ -27,12 +27,12 @@ namespace SmartTouch.Droid
 		}
 
 
-		public static Talralor.SmartTouch.Model.Configuration FromTalralorToModelConfiguration (SmartTouch.Core.Configuration config)
+		public static Talralor.SmartTouch.Model.Configuration FromTalralorToModelConfiguration (this SmartTouch.Core.Configuration config)
 		{
 			return new Talralor.SmartTouch.Model.Configuration ((int)config.Intensity, (int)config.Temperature, (int)config.Direction);
 		}
 
-        public static Talralor.SmartTouch.Model.Preset[] FromTalralorToAndroidPresets (Talralor.SmartTouch.Model.Preset[] presets)
+        public static Talralor.SmartTouch.Model.Preset[] FromTalralorToAndroidPresets (this Talralor.SmartTouch.Model.Preset[] presets)
         {
            return presets
                     .Select(preset => new Talralor.SmartTouch.Model.Preset ( 

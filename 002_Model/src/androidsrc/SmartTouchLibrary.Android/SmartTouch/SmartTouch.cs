@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Talralor.BleLibrary;
-using Talralor.BleLibrary.Extention;
 using Talralor.BleLibrary.Remote;
 using Talralor.BleLibrary.Service;
 using Talralor.BleLibrary.Update;
@@ -14,7 +13,6 @@ using Talralor.DotNETLibrary.Log;
 using Talralor.SmartTouch.Model;
 using System.Collections.Concurrent;
 using System.Threading;
-using Talralor.DotNETLibrary.Extension;
 #endregion
 
 namespace Talralor.SmartTouch.Model

@@ -1,0 +1,11 @@
+namespace SmartTouch.Droid
+{
+	public enum ScrollDirection
+	{
+		Up,
+		Down,
+		Next,
+		Previous,
+		Right
+	}
+}

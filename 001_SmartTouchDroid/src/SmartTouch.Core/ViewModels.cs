@@ -1,0 +1,7 @@
+namespace SmartTouch.Core.Arena
+{
+	public static class ViewModels
+	{
+		public static SmartTouchVM SmartTouch => SmartTouchVM.GetInstance();
+	}
+}
