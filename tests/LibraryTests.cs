@@ -170,6 +170,16 @@ namespace SmartTouch.Tests
                 Thread.Sleep(1);
             }
             Assert.Equal(new[] { "50,50,50", "10,10,10", "30,30,30" }, seen);
+
+            // a write and a waiting one lost to a disconnect hold back none after connecting again
+            touch.ApplyConfiguration(new Configuration(60, 60, 60));
+            touch.ApplyConfiguration(new Configuration(70, 70, 70));
+            luminaire.InRange = false;
+            Thread.Sleep(100);
+            luminaire.InRange = true;
+            WaitFor(() => touch.State == PeripheralState.Ready);
+            touch.ApplyConfiguration(new Configuration(80, 80, 80));
+            WaitFor(() => Text(luminaire.Configuration) == "80,80,80");
         }
 
         [Fact]

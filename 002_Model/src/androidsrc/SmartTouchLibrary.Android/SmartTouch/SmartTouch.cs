@@ -153,6 +153,12 @@ namespace Talralor.SmartTouch.Model
                 characteristicPresetConfiguration = null;
                 characteristicPresetName = null;
 
+                lock (pendingConfigurationLock)
+                {
+                    writePending = false;
+                    pendingConfiguration = null;
+                }
+
                 if (presetLoadThread != null)
                 {
                     presetLoadThread.Join();
