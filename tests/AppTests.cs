@@ -1,10 +1,13 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidHost;
+using DSoft.Messaging;
 using SmartTouch.Core;
+using SmartTouch.Droid;
 using Talralor.SmartTouch.Model;
 using Xunit;
 
@@ -97,6 +100,13 @@ namespace SmartTouch.Tests
 			WaitFor("\"Busy\"");
 			Assert.Equal(SmManagerState.SmartTouchError, SmartTouchVM.GetInstance().State);
 
+			// busy again as it starts: the configuration read fails, and the app goes on
+			Action<SmManagerState?, SmManagerState> busyOnStarted = (previous, state) => Device.Luminaire.Busy |= state == SmManagerState.Started;
+			SmartTouchVM.GetInstance().StateChanged += busyOnStarted;
+			Run("luminaire near");
+			WaitFor("\"Busy\"");
+			SmartTouchVM.GetInstance().StateChanged -= busyOnStarted;
+
 			Connect();
 			Assert.Equal(SmManagerState.Started, SmartTouchVM.GetInstance().State);
 			Run("tap discoverButton");
@@ -172,6 +182,28 @@ namespace SmartTouch.Tests
 			WaitFor("\"Bedroom\"", "\"Preset-5\"");
 			Assert.Contains("6:  0,0,0", Run("luminaire show"));
 			Assert.Equal("Bedroom", SmartTouchVM.GetInstance().GetPresets()[4].Name);
+
+			// Save once the luminaire has gone, or as it goes: nothing is saved, and the app goes on
+			var errors = new StringWriter();
+			var console = Console.Error;
+			Console.SetError(errors);
+			Run("longtap thirdLuminaire");
+			Run("luminaire away");
+			Run("dialog positive");
+			Connect();
+			Run("tap discoverButton");
+			Action<object, MessageBusEvent> goAway = (sender, e) => Device.Luminaire.InRange = false;
+			MessageBus.Default.Register<SavePresetEvent>(goAway);
+			Run("longtap fourthLuminaire");
+			Run("dialog positive");
+			WaitFor("\"Get closer\"");
+			MessageBus.Default.DeRegister<SavePresetEvent>(goAway);
+			Thread.Sleep(100);
+			var slots = Run("luminaire show");
+			Console.SetError(console);
+			Assert.Equal("", errors.ToString());
+			Assert.Contains("3:  0,0,0", slots);
+			Assert.Contains("6:  0,0,0", slots);
 		}
 
 		[Fact]

@@ -61,6 +61,14 @@ namespace SmartTouch.Droid
             base.OnPause();
 		}
 
+		protected override void OnDestroy()
+		{
+			MessageBus.Default.DeRegister<PageScrollEvent>(PageScroll_Handler);
+			MessageBus.Default.DeRegister<SavePresetEvent>(SavePreset_Handler);
+			MessageBus.Default.DeRegister<PresetSelectedEvent>(PresetSelected_Handler);
+			base.OnDestroy();
+		}
+
 		void PagerListener_PageScroll(PageScrollEvent e)
 		{
 		    bool swipeToTop = (mViewPager.CurrentItem + 1) == mViewPager.ChildCount;
@@ -121,10 +129,15 @@ namespace SmartTouch.Droid
 		async void PublishConfiguration(SmManagerState state)
 		{
 			mViewPager.SwipeToTop = false;
-			var config = await vm.GetConfiguration();
-			var androidConfig = config.ToAndroidConfiguration();
-			var stateEvent = new SmartTouchStateEvent { Sender = this, State = state, Config = androidConfig.FromTalralorToModelConfiguration() };
-			MessageBus.Default.Post(stateEvent);
+			try
+			{
+				var config = await vm.GetConfiguration();
+				var androidConfig = config.ToAndroidConfiguration();
+				var stateEvent = new SmartTouchStateEvent { Sender = this, State = state, Config = androidConfig.FromTalralorToModelConfiguration() };
+				MessageBus.Default.Post(stateEvent);
+			}
+			catch (Exception e)
+			{ Console.WriteLine("Exception in publishing the configuration" + e); }
 		}
 
 	    void Presets_Handler()
@@ -145,7 +158,12 @@ namespace SmartTouch.Droid
 
 		async void MessageBus_SavePresetEvent(object sender, MessageBusEvent e)
 		{
-			await vm.WritePreset((e as SavePresetEvent).Offset, (e as SavePresetEvent).Name, (e as SavePresetEvent).Config);
+			try
+			{
+				await vm.WritePreset((e as SavePresetEvent).Offset, (e as SavePresetEvent).Name, (e as SavePresetEvent).Config);
+			}
+			catch (Exception exception)
+			{ Console.WriteLine("Exception in saving the preset" + exception); }
 		}
 
         void MessageBus_PresetSelectedEvent(object sender, MessageBusEvent e)

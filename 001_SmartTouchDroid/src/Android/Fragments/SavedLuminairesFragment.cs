@@ -129,7 +129,12 @@ namespace SmartTouch.Droid
 					// ReSharper disable once ImplicitlyCapturedClosure
 					async (sender, args) =>
 						{
-							cachedConfig = Utils.FromTalralorToModelConfiguration(SmartTouch.Core.ConfigurationExt.ToAndroidConfiguration(await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration()));
+							try
+							{
+								cachedConfig = Utils.FromTalralorToModelConfiguration(SmartTouch.Core.ConfigurationExt.ToAndroidConfiguration(await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration()));
+							}
+							catch (Exception e)
+							{ Console.WriteLine("Exception in reading the configuration" + e); return; }
 							var offset = presetOffset + lum.Offset;
 							var text = string.IsNullOrEmpty(editText.Text) ? SmartTouch.Core.Localization.Preset + "-" + offset : editText.Text;
 							text = SmartTouch.Core.Localization.ConvertToSuitableName(text);

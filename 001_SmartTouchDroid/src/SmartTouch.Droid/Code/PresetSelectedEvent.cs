@@ -20,7 +20,7 @@ namespace SmartTouch.Droid
         public PresetSelectedEvent(object sender, Talralor.SmartTouch.Model.Configuration config)
         {
             this.Sender = sender;
-            this.Data = new object[] { config };
+            this.Config = config;
         }
 
         public override string EventId

@@ -107,7 +107,8 @@ namespace SmartTouch.Droid
                     ConnectedState();
                     break;
                 case Talralor.SmartTouch.Model.SmManagerState.SettingChanged:
-                    SmartphoneFarState(configuration);
+                    if (configuration != null)
+                        SmartphoneFarState(configuration);
                     break;
                 case Talralor.SmartTouch.Model.SmManagerState.Disconnected:
                     DisconnectedState();
