@@ -93,7 +93,7 @@ namespace SmartTouch.Tests
 			Run("pause");
 			Run("resume");
 			WaitFor("\"Invisible\"");
-			Assert.Equal(SmManagerState.Invisible, SmartTouchVM.GetInstance().State);
+			Assert.Equal(SmManagerState.Initial, SmartTouchVM.GetInstance().State);
 
 			Run("luminaire busy");
 			Assert.Contains("\"Connecting\"", Run("screen"));

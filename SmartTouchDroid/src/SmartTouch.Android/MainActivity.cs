@@ -85,7 +85,7 @@ namespace SmartTouch.Droid
 				mViewPager.CurrentItem = swipeToTop ? 1 : mViewPager.CurrentItem - 1;
 		}
 
-		void ScrollPagerToCurrent()
+		void ScrollPagerToDashboard()
 		{
 			mViewPager.CurrentItem = 1;
 		}
@@ -116,7 +116,7 @@ namespace SmartTouch.Droid
                         MessageBus.Default.Post(new SmartTouchStateEvent { Sender = this, State = state });
                         RunOnUiThread(() =>
                         {
-                            ScrollPagerToCurrent();
+                            ScrollPagerToDashboard();
                             mViewPager.Swipe = false;
                         });
                         break;
@@ -133,7 +133,7 @@ namespace SmartTouch.Droid
 			{
 				var config = await vm.GetConfiguration();
 				var androidConfig = config.ToAndroidConfiguration();
-				var stateEvent = new SmartTouchStateEvent { Sender = this, State = state, Config = androidConfig.FromTalralorToModelConfiguration() };
+				var stateEvent = new SmartTouchStateEvent { Sender = this, State = state, Config = androidConfig.FromAndroidToTalralorConfiguration() };
 				MessageBus.Default.Post(stateEvent);
 			}
 			catch (Exception e)

@@ -66,7 +66,7 @@ namespace SmartTouch.Core
 			return smartTouch.ApplyPreset(index);
 		}
 
-		public void ApplyConfinguration(Talralor.SmartTouch.Model.Configuration configuration)
+		public void ApplyConfiguration(Talralor.SmartTouch.Model.Configuration configuration)
 		{
 			smartTouch.ApplyConfiguration(configuration);
 		}

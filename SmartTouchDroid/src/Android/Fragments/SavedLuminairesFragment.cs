@@ -17,9 +17,9 @@ namespace SmartTouch.Droid
 		private const string LastPageKey = "LastPageKey";
 		private const string PresetsOffsetKey = "PresetsOffsetKey";
 		private SaveLuminaireView firstLum;
-		private SaveLuminaireView secoLum;
+		private SaveLuminaireView secondLum;
 		private SaveLuminaireView thirdLum;
-		private SaveLuminaireView fourLum;
+		private SaveLuminaireView fourthLum;
 		protected ImageButton ScrollButton;
 		private int presetOffset;
 		private Action<object, MessageBusEvent> presetsAcquired;
@@ -83,9 +83,9 @@ namespace SmartTouch.Droid
 		private void SetPresets(View source)
 		{
 			firstLum = source.FindViewById<SaveLuminaireView> (Resource.Id.firstLuminaire);
-			secoLum = source.FindViewById<SaveLuminaireView> (Resource.Id.secondLuminaire);
+			secondLum = source.FindViewById<SaveLuminaireView> (Resource.Id.secondLuminaire);
 		    thirdLum = source.FindViewById<SaveLuminaireView> (Resource.Id.thirdLuminaire);
-			fourLum = source.FindViewById<SaveLuminaireView> (Resource.Id.fourthLuminaire);
+			fourthLum = source.FindViewById<SaveLuminaireView> (Resource.Id.fourthLuminaire);
 
 			var defaultPreset = new Talralor.SmartTouch.Model.Preset(null, cachedConfig);
 			
@@ -94,20 +94,20 @@ namespace SmartTouch.Droid
 		    firstLum.SetOnLuminaireClickListener (this);
 			firstLum.Preset = defaultPreset;
 
-			secoLum.Offset = 1;
-			secoLum.GrowDim ();
-			secoLum.SetOnLuminaireClickListener (this);
-			secoLum.Preset = defaultPreset;
+			secondLum.Offset = 1;
+			secondLum.GrowDim ();
+			secondLum.SetOnLuminaireClickListener (this);
+			secondLum.Preset = defaultPreset;
 
 		    thirdLum.Offset = 2;
 		    thirdLum.GrowDim ();
 		    thirdLum.SetOnLuminaireClickListener (this);
 		    thirdLum.Preset = defaultPreset;
 
-			fourLum.Offset = 3;
-			fourLum.GrowDim ();
-			fourLum.SetOnLuminaireClickListener (this);
-			fourLum.Preset = defaultPreset;
+			fourthLum.Offset = 3;
+			fourthLum.GrowDim ();
+			fourthLum.SetOnLuminaireClickListener (this);
+			fourthLum.Preset = defaultPreset;
 		}
 
 		private void RegisterEvents()
@@ -119,8 +119,8 @@ namespace SmartTouch.Droid
 		{
 			var view = Android.Views.LayoutInflater.From (Activity).Inflate(Resource.Layout.SavePresetPopup, null);
 			var editText = view.FindViewById<EditText> (Resource.Id.luminaireName);
-			var preset = lum.Preset.Name;
-            if (preset != null && !preset.Equals(SmartTouch.Core.Localization.Press2Seconds)) editText.Text = lum.Preset.Name;
+			var name = lum.Preset.Name;
+            if (name != null && !name.Equals(SmartTouch.Core.Localization.Press2Seconds)) editText.Text = lum.Preset.Name;
 
 			new Android.Support.V7.App.AlertDialog.Builder(Activity)
 				.SetTitle(SmartTouch.Core.Localization.PopupName)
@@ -131,14 +131,14 @@ namespace SmartTouch.Droid
 						{
 							try
 							{
-								cachedConfig = Utils.FromTalralorToModelConfiguration(SmartTouch.Core.ConfigurationExt.ToAndroidConfiguration(await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration()));
+								cachedConfig = Utils.FromAndroidToTalralorConfiguration(SmartTouch.Core.ConfigurationExt.ToAndroidConfiguration(await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration()));
 							}
 							catch (Exception e)
 							{ Console.WriteLine("Exception in reading the configuration" + e); return; }
 							var offset = presetOffset + lum.Offset;
 							var text = string.IsNullOrEmpty(editText.Text) ? SmartTouch.Core.Localization.Preset + "-" + offset : editText.Text;
 							text = SmartTouch.Core.Localization.ConvertToSuitableName(text);
-							var newConfig = SmartTouch.Core.ConfigurationExt.ConvertFromAndroidToTalralorConfig(Utils.FromModelToTalralorConfiguration(cachedConfig));
+							var newConfig = SmartTouch.Core.ConfigurationExt.ConvertFromAndroidToTalralorConfig(Utils.FromTalralorToAndroidConfiguration(cachedConfig));
 
 							var savePresetMessage = new SavePresetEvent
 							                        {
@@ -171,16 +171,16 @@ namespace SmartTouch.Droid
 		private void OnGetPresets(Preset[] presets)
 		{
 			System.Console.WriteLine (presets[presetOffset + firstLum.Offset] + presetOffset.ToString ());
-			System.Console.WriteLine (presets[presetOffset + secoLum.Offset] + presetOffset.ToString ());
+			System.Console.WriteLine (presets[presetOffset + secondLum.Offset] + presetOffset.ToString ());
 			System.Console.WriteLine (presets[presetOffset + thirdLum.Offset] + presetOffset.ToString ());
-			System.Console.WriteLine (presets[presetOffset + fourLum.Offset] + presetOffset.ToString ());
+			System.Console.WriteLine (presets[presetOffset + fourthLum.Offset] + presetOffset.ToString ());
 
 			Activity.RunOnUiThread(() =>
 			{
 				firstLum.Preset = presets[presetOffset + firstLum.Offset];
-				secoLum.Preset = presets[presetOffset + secoLum.Offset];
+				secondLum.Preset = presets[presetOffset + secondLum.Offset];
 				thirdLum.Preset = presets[presetOffset + thirdLum.Offset];
-				fourLum.Preset = presets[presetOffset + fourLum.Offset];
+				fourthLum.Preset = presets[presetOffset + fourthLum.Offset];
 			});
 		}
 

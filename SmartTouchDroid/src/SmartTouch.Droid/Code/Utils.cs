@@ -15,7 +15,7 @@ namespace SmartTouch.Droid
 			return (EnumType)Enum.Parse(typeof(EnumType), enumObject.ToString());
 		}
 
-		public static SmartTouch.Core.Configuration FromModelToTalralorConfiguration (Talralor.SmartTouch.Model.Configuration config) 
+		public static SmartTouch.Core.Configuration FromTalralorToAndroidConfiguration (Talralor.SmartTouch.Model.Configuration config) 
 		{
 
 			return new SmartTouch.Core.Configuration
@@ -27,7 +27,7 @@ namespace SmartTouch.Droid
 		}
 
 
-		public static Talralor.SmartTouch.Model.Configuration FromTalralorToModelConfiguration (this SmartTouch.Core.Configuration config)
+		public static Talralor.SmartTouch.Model.Configuration FromAndroidToTalralorConfiguration (this SmartTouch.Core.Configuration config)
 		{
 			return new Talralor.SmartTouch.Model.Configuration ((int)config.Intensity, (int)config.Temperature, (int)config.Direction);
 		}
@@ -37,7 +37,7 @@ namespace SmartTouch.Droid
            return presets
                     .Select(preset => new Talralor.SmartTouch.Model.Preset ( 
                         preset.Name, 
-                        Utils.FromTalralorToModelConfiguration(preset.Configuration.ToAndroidConfiguration())
+                        Utils.FromAndroidToTalralorConfiguration(preset.Configuration.ToAndroidConfiguration())
                         ))
                     .ToArray();
         }

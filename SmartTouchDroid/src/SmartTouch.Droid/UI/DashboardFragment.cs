@@ -22,7 +22,7 @@ namespace SmartTouch.Droid
         private LinearLayout textLayout;
         private TextView text;
         //Events
-        private Action<object, MessageBusEvent> onStateChanged, onPresetSelected, onPresestAcquired;
+        private Action<object, MessageBusEvent> onStateChanged, onPresetSelected, onPresetsAcquired;
         //Viewmodels
         private SmartTouchVM smartTouchVM;
         #region Fragment
@@ -48,7 +48,7 @@ namespace SmartTouch.Droid
             base.OnResume();
             MessageBus.Default.Register<SmartTouchStateEvent>(onStateChanged);
             MessageBus.Default.Register<PresetSelectedEvent>(onPresetSelected);
-            MessageBus.Default.Register<PresetsAcquiredEvent>(onPresestAcquired);
+            MessageBus.Default.Register<PresetsAcquiredEvent>(onPresetsAcquired);
             smartTouchVM = SmartTouch.Core.Arena.ViewModels.SmartTouch;
             UpdateUI(SmartTouch.Core.Arena.ViewModels.SmartTouch.State, null);
         }
@@ -57,7 +57,7 @@ namespace SmartTouch.Droid
             base.OnPause();
             MessageBus.Default.DeRegister<SmartTouchStateEvent>(onStateChanged);
             MessageBus.Default.DeRegister<PresetSelectedEvent>(onPresetSelected);
-            UpdateUI(Talralor.SmartTouch.Model.SmManagerState.Disconnected, null);
+            UpdateUI(Talralor.SmartTouch.Model.SmManagerState.Deactivated, null);
         }
         /// <summary>
         /// Global resource dispose
@@ -65,22 +65,22 @@ namespace SmartTouch.Droid
         public override void OnDestroy()
         {
             base.OnDestroy();
-            MessageBus.Default.DeRegister<PresetsAcquiredEvent>(onPresestAcquired);
+            MessageBus.Default.DeRegister<PresetsAcquiredEvent>(onPresetsAcquired);
         }
         #endregion
         public void OnProgressChanged(SeekBar seekBar, int progress)
         {
             UpdateLuminaire(temperatureSeekBar.Progress, brightnessSeekBar.Progress, rotationSeekBar.Progress);
         }
-        private void UpdateLuminaire(float tempreture, float brightness, float rotation, bool fromListener = false)
+        private void UpdateLuminaire(float temperature, float brightness, float rotation, bool fromListener = false)
         {
-            luminaire.ApplyGlow(tempreture, brightness, rotation);
+            luminaire.ApplyGlow(temperature, brightness, rotation);
             var configForView = new Talralor.SmartTouch.Model.Configuration(brightnessSeekBar.Progress, temperatureSeekBar.Progress, rotationSeekBar.Progress);
-            var configForView2 = Utils.FromModelToTalralorConfiguration(configForView);
+            var configForView2 = Utils.FromTalralorToAndroidConfiguration(configForView);
             var config = configForView2.ConvertFromAndroidToTalralorConfig();
             if (!fromListener)
             {
-                smartTouchVM.ApplyConfinguration(config);
+                smartTouchVM.ApplyConfiguration(config);
             }
         }
         private void UpdateUI(string text)
@@ -100,23 +100,23 @@ namespace SmartTouch.Droid
         {
             switch (state)
             {
-                case Talralor.SmartTouch.Model.SmManagerState.Connecting:
+                case Talralor.SmartTouch.Model.SmManagerState.Initialized:
                     ConnectingState();
                     break;
-                case Talralor.SmartTouch.Model.SmManagerState.Connected:
-                    ConnectedState();
+                case Talralor.SmartTouch.Model.SmManagerState.SmartTouchError:
+                    BusyState();
                     break;
-                case Talralor.SmartTouch.Model.SmManagerState.SettingChanged:
+                case Talralor.SmartTouch.Model.SmManagerState.Started:
                     if (configuration != null)
-                        SmartphoneFarState(configuration);
+                        StartedState(configuration);
                     break;
-                case Talralor.SmartTouch.Model.SmManagerState.Disconnected:
+                case Talralor.SmartTouch.Model.SmManagerState.Deactivated:
                     DisconnectedState();
                     break;
-                case Talralor.SmartTouch.Model.SmManagerState.Invisible:
+                case Talralor.SmartTouch.Model.SmManagerState.Initial:
                     UpdateUI(Localization.Invisible);
                     break;
-                case Talralor.SmartTouch.Model.SmManagerState.BluetoothOff:
+                case Talralor.SmartTouch.Model.SmManagerState.BluetoothError:
                     UpdateUI(Localization.TurnOnBluetooth);
                     break;
             }
@@ -129,7 +129,7 @@ namespace SmartTouch.Droid
             text.Text = Localization.Connecting;
             text.Visibility = ViewStates.Visible;
         }
-        private void ConnectedState()
+        private void BusyState()
         {
             mainLayout.Visibility = ViewStates.Gone;
             ScrollButton.Visibility = ViewStates.Gone;
@@ -137,7 +137,7 @@ namespace SmartTouch.Droid
             text.Text = Localization.Busy;
             text.Visibility = ViewStates.Visible;
         }
-        private void SmartphoneFarState(Talralor.SmartTouch.Model.Configuration configuration)
+        private void StartedState(Talralor.SmartTouch.Model.Configuration configuration)
         {
             textLayout.Visibility = ViewStates.Visible;
             mainLayout.Visibility = ViewStates.Visible;
@@ -173,7 +173,7 @@ namespace SmartTouch.Droid
         {
             onStateChanged = (s, e) => Activity.RunOnUiThread(() => UpdateUI(e as SmartTouchStateEvent));
             onPresetSelected = SelectPreset;
-            onPresestAcquired = PresetsAcordingToTemperature;
+            onPresetsAcquired = ShowScrollButton;
         }
         private void SetupListeners()
         {
@@ -194,7 +194,7 @@ namespace SmartTouch.Droid
                 FromListener = false,
                 Direction = ScrollDirection.Right
             });
-        #region MessaeBus
+        #region MessageBus
         private void SelectPreset(object o, MessageBusEvent e)
         {
             Activity.RunOnUiThread(() =>
@@ -208,7 +208,7 @@ namespace SmartTouch.Droid
                 UpdateLuminaire((float)config.Temperature, (float)config.Brightness, (float)config.Direction, true);
             });
         }
-        private void PresetsAcordingToTemperature(object o, MessageBusEvent e)
+        private void ShowScrollButton(object o, MessageBusEvent e)
             => Activity.RunOnUiThread(() => ScrollButton.Visibility = ViewStates.Visible);
         #endregion
     }

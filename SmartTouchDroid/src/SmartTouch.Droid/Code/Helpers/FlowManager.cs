@@ -9,7 +9,7 @@ namespace SmartTouch.Droid
         const string DisclaimerPdfFileName = "disclaimer.pdf";
         const string HapticTouchUrlAndWwwSite = "http://www.vendor-site.example";
 
-        public static bool OpenDisclamer(Context context)
+        public static bool OpenDisclaimer(Context context)
         {
             var file = PdfUtils.CopyLegal(context, DisclaimerPdfFileName);
 
@@ -28,7 +28,7 @@ namespace SmartTouch.Droid
             return canStart;
         }
 
-        public static void OpeSite(Context context)
+        public static void OpenSite(Context context)
         {
             var intent = new Intent(Android.Content.Intent.ActionView).AddFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask)
                                                                       .SetData(Uri.Parse(HapticTouchUrlAndWwwSite));
