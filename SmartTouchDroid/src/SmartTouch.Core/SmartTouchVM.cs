@@ -73,7 +73,7 @@ namespace SmartTouch.Core
 
 		public string GetSoftwareVersion()
 		{
-			return ((ISmartTouch)smartTouch)?.GetSoftwareRevision();
+			return smartTouch?.GetSoftwareRevision();
 		}
 
 		void FollowLuminaire()

@@ -28,8 +28,7 @@ namespace SmartTouch.Droid
             if (mode == 0)
             {
                 AlertDialog.Builder serviceAlert = AppPermission.CreateAlert(context, Localization.LocationPopupServiceTitle, Localization.LocationPopupServiceText);
-                string positiveButtonText = Localization.Ok;
-                serviceAlert.SetPositiveButton(positiveButtonText, (sender, e) => { }).SetOnDismissListener(new AppPermission.ActionDismissListener(delegate ()
+                serviceAlert.SetPositiveButton(Localization.Ok, (sender, e) => { }).SetOnDismissListener(new AppPermission.ActionDismissListener(delegate ()
                 {
                     Intent intent = new Intent("android.settings.LOCATION_SOURCE_SETTINGS");
                     context.StartActivity(intent);
@@ -39,8 +38,7 @@ namespace SmartTouch.Droid
             else if (PermissionChecker.CheckSelfPermission(context, Manifest.Permission.AccessFineLocation) != (int)Permission.Granted)
             {
                 AlertDialog.Builder permissionAlert = AppPermission.CreateAlert(context, Localization.LocationPopupRuntimePermissionTitle, Localization.LocationPopupRuntimePermissionText);
-                string positiveButtonText2 = Localization.Ok;
-                permissionAlert.SetPositiveButton(positiveButtonText2, (sender, e) => { }).SetOnDismissListener(new AppPermission.ActionDismissListener(delegate ()
+                permissionAlert.SetPositiveButton(Localization.Ok, (sender, e) => { }).SetOnDismissListener(new AppPermission.ActionDismissListener(delegate ()
                 {
                     context.RequestPermissions(new string[]
                     {

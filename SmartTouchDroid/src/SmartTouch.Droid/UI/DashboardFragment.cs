@@ -76,8 +76,7 @@ namespace SmartTouch.Droid
         {
             luminaire.ApplyGlow(temperature, brightness, rotation);
             var configForView = new Talralor.SmartTouch.Model.Configuration(brightnessSeekBar.Progress, temperatureSeekBar.Progress, rotationSeekBar.Progress);
-            var configForView2 = Utils.FromTalralorToAndroidConfiguration(configForView);
-            var config = configForView2.ConvertFromAndroidToTalralorConfig();
+            var config = Utils.FromTalralorToAndroidConfiguration(configForView).ConvertFromAndroidToTalralorConfig();
             if (!fromListener)
             {
                 smartTouchVM.ApplyConfiguration(config);
@@ -205,7 +204,7 @@ namespace SmartTouch.Droid
                 rotationSeekBar.Progress = config.Direction;
                 brightnessSeekBar.Progress = config.Brightness;
                 SetupListeners();
-                UpdateLuminaire((float)config.Temperature, (float)config.Brightness, (float)config.Direction, true);
+                UpdateLuminaire(config.Temperature, config.Brightness, config.Direction, true);
             });
         }
         private void ShowScrollButton(object o, MessageBusEvent e)

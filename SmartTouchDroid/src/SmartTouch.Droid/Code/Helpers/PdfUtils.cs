@@ -11,9 +11,7 @@ namespace SmartTouch.Droid
 
             if (!file.Exists())
             {
-                System.IO.Stream outputStream;
-
-                using (outputStream = context.OpenFileOutput(file.Name, FileCreationMode.WorldReadable))
+                using (var outputStream = context.OpenFileOutput(file.Name, FileCreationMode.WorldReadable))
                 {
                     using (var inputStream = context.Assets.Open(fileName))
                     {

@@ -95,8 +95,8 @@ namespace SmartTouch.Droid
 
         MotionEvent swapXY(MotionEvent ev)
         {
-            var width = (float)base.Width;
-            var height = (float)base.Height;
+            var width = base.Width;
+            var height = base.Height;
 
             var newX = (ev.GetY() / height) * width;
             var newY = (ev.GetX() / width) * height;
