@@ -21,6 +21,14 @@ namespace Android
 			public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
 		}
 	}
+
+	public static class Resource
+	{
+		public static class Style
+		{
+			public const int ThemeHolo = 16973931;
+		}
+	}
 }
 
 namespace Android.App
@@ -347,6 +355,7 @@ namespace Android.Provider
 		public class Secure
 		{
 			public const string LocationMode = "location_mode";
+			public const int LocationModeOff = 0;
 
 			public static int GetInt(ContentResolver resolver, string name) => Device.Location ? 3 : 0;
 		}

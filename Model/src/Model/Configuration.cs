@@ -88,9 +88,9 @@ namespace Talralor.SmartTouch.Model
             }
             else
             {
-                bytes[0] = 0x00;
-                bytes[1] = 0x00;
-                bytes[2] = 0x00;
+                bytes[0] = InvalidValue;
+                bytes[1] = InvalidValue;
+                bytes[2] = InvalidValue;
             }
 
             return bytes;

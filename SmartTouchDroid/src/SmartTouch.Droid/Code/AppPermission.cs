@@ -25,7 +25,7 @@ namespace SmartTouch.Droid
 
             int mode = Settings.Secure.GetInt(context.ContentResolver, Settings.Secure.LocationMode);
 
-            if (mode == 0)
+            if (mode == Settings.Secure.LocationModeOff)
             {
                 AlertDialog.Builder serviceAlert = AppPermission.CreateAlert(context, Localization.LocationPopupServiceTitle, Localization.LocationPopupServiceText);
                 serviceAlert.SetPositiveButton(Localization.Ok, (sender, e) => { }).SetOnDismissListener(new AppPermission.ActionDismissListener(delegate ()
@@ -52,7 +52,7 @@ namespace SmartTouch.Droid
         private static AlertDialog.Builder CreateAlert(Context context, string title, string message)
         {
             
-            AlertDialog.Builder builder = new AlertDialog.Builder(context, 16973931);
+            AlertDialog.Builder builder = new AlertDialog.Builder(context, Android.Resource.Style.ThemeHolo);
             builder.SetTitle(title);
             builder.SetMessage(message);
             return builder;
