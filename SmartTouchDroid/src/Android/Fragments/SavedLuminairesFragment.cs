@@ -131,7 +131,7 @@ namespace SmartTouch.Droid
 						{
 							try
 							{
-								cachedConfig = Utils.FromAndroidToTalralorConfiguration(SmartTouch.Core.ConfigurationExt.ToAndroidConfiguration(await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration()));
+								cachedConfig = await SmartTouch.Core.SmartTouchVM.GetInstance().GetConfiguration();
 							}
 							catch (Exception e)
 							{ Console.WriteLine("Exception in reading the configuration" + e); return; }
