@@ -97,6 +97,41 @@ namespace SmartTouch.Tests
         }
 
         [Fact]
+        public async Task LeavingReadyDuringThePresetLoadKeepsNoListAndDoesNotHang()
+        {
+            var reading = new ManualResetEventSlim();
+            var answer = new ManualResetEventSlim();
+            var device = new SimulatedPeripheral { InRange = true };
+            var service = device.AddService("daecad00" + Base);
+            for (var i = 1; i <= 5; i++)
+            {
+                service.AddCharacteristic("daecad0" + i + Base, () => new byte[] { 1, 1, 1 }, d => { });
+            }
+            // one preset, whose name is read last
+            service.AddCharacteristic("daecad06" + Base, () => { reading.Set(); answer.Wait(); return new byte[] { 65 }; }, d => { });
+            var touch = Start(device);
+            WaitFor(() => reading.IsSet);
+
+            var stop = Task.Run(touch.Stop);
+            Thread.Sleep(100);
+            answer.Set();
+            await stop;
+            Thread.Sleep(100);
+            Assert.Null(touch.PresetList);
+
+            // a load that fails while Ready tears down, and the state change goes through
+            device = new SimulatedPeripheral { InRange = true };
+            service = device.AddService("daecad00" + Base);
+            for (var i = 1; i <= 6; i++)
+            {
+                service.AddCharacteristic("daecad0" + i + Base, null, d => { });
+            }
+            var faulted = new ManualResetEventSlim();
+            Start(device).StateChanged += (s, e) => { if (e.NewState == PeripheralState.Faulted) faulted.Set(); };
+            WaitFor(() => faulted.IsSet);
+        }
+
+        [Fact]
         public void UnprogrammedLuminaireGetsWorkDinnerLunch()
         {
             var presets = Connect(luminaire).PresetList;

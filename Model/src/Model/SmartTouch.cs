@@ -50,6 +50,7 @@ namespace Talralor.SmartTouch.Model
         private List<RssiDataset> rssiList;
         private Preset[] presetList;
         private Thread presetLoadThread;
+        private readonly AsyncLocal<bool> inPresetLoad = new AsyncLocal<bool>(); // set on the loader's own flow, whose teardown can't wait for it
         private readonly object pendingConfigurationLock = new object();
         private Configuration pendingConfiguration;
         private bool writePending;
@@ -159,9 +160,10 @@ namespace Talralor.SmartTouch.Model
                     pendingConfiguration = null;
                 }
 
-                if (presetLoadThread != null)
+                var loader = presetLoadThread;
+                if (loader != null && !inPresetLoad.Value)
                 {
-                    presetLoadThread.Join();
+                    loader.Join();
                     presetLoadThread = null;
                 }
 
@@ -171,7 +173,7 @@ namespace Talralor.SmartTouch.Model
             // -> ready
             if (e.NewState == PeripheralState.Ready)
             {
-                presetLoadThread = new Thread(LoadPresetList) { Priority = ThreadPriority.BelowNormal };
+                presetLoadThread = new Thread(() => LoadPresetList().Wait()) { Priority = ThreadPriority.BelowNormal };
                 presetLoadThread.Start();
             }
 
@@ -190,8 +192,10 @@ namespace Talralor.SmartTouch.Model
         /// Load the preset list.
         /// If the device is not yet programmed, initial data is written too.
         /// </summary>
-        private async void LoadPresetList()
+        private async Task LoadPresetList()
         {
+            inPresetLoad.Value = true;
+            var loadThread = Thread.CurrentThread;
             try
             {
                 // load preset list from device
@@ -235,7 +239,7 @@ namespace Talralor.SmartTouch.Model
                 Teardown();
             }
 
-            presetLoadThread = null;
+            Interlocked.CompareExchange(ref presetLoadThread, null, loadThread);
         }
 
         private bool PresetIsUnset(Preset preset)
@@ -554,7 +558,7 @@ namespace Talralor.SmartTouch.Model
 
                     pendingConfiguration = null;
                 }
-                Log.Error(".");
+                Log.Info(".");
             }
             catch (Exception)
             {
