@@ -67,8 +67,8 @@ namespace SmartTouch.Droid
             {
                 _gradientCenterColor = typeArray.GetColor(Resource.Styleable.GradientSeekBar_gsb_color_center, Color.White);
                 _gradientEdgeColor = typeArray.GetColor(Resource.Styleable.GradientSeekBar_gsb_color_edge, Color.Red);
-                var maxRadius = typeArray.GetInteger(Resource.Styleable.GradientSeekBar_gsb_radius, Resource.Integer.gsb_default_value);
-                _gradientRadius = typeArray.GetInteger(Resource.Styleable.GradientSeekBar_gsb_min_radius, Resource.Integer.gsb_default_value);
+                var maxRadius = typeArray.GetInteger(Resource.Styleable.GradientSeekBar_gsb_radius, context.Resources.GetInteger(Resource.Integer.gsb_default_value));
+                _gradientRadius = typeArray.GetInteger(Resource.Styleable.GradientSeekBar_gsb_min_radius, context.Resources.GetInteger(Resource.Integer.gsb_default_value));
                 _radiusRange = maxRadius - _gradientRadius;
             }
             finally
